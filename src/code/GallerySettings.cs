@@ -110,7 +110,9 @@ namespace SimpleViewer_SL.code
                     GalleryImageSettings imgSettings = new GalleryImageSettings();
                     reader2.ReadToFollowing("name");
                     imgSettings.Name = reader2.ReadElementContentAsString();
-                    if (reader2.ReadToFollowing("caption"))
+                    // After the name the reader may already stand on the caption, which
+                    // ReadToFollowing would step past.
+                    if (reader2.IsStartElement("caption") || reader2.ReadToFollowing("caption"))
                         imgSettings.Caption = reader2.ReadElementContentAsString();
                     this.ImagesSettings.Add(imgSettings);
                 }
