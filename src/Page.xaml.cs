@@ -256,11 +256,12 @@ namespace SimpleViewer_SL
 
         /// <summary>
         /// With bCreateWindow, a new Photo replaces the current one and keeps its selected index;
-        /// without it, the existing Photo is used and starts at index 0.
+        /// without it, the existing Photo is used and starts at the selected thumbnail, or at index
+        /// 0 when none is selected.
         /// </summary>
         protected void AddPhotoWindow(bool bCreateWindow)
         {
-            int selectedPhotoIndex = 0;
+            int selectedPhotoIndex = Math.Max(_thumbnails.SelectedThumbnailIndex, 0);
             if (bCreateWindow)
             {
                 selectedPhotoIndex = _photo !=null ? _photo.SelectedPhotoIndex : 0;

@@ -14,9 +14,7 @@ namespace SimpleViewer_SL.code
             {
                 try
                 {
-                    // The trimmed string is not assigned back, so surrounding spaces still reach
-                    // the parse.
-                    strValue.Trim();
+                    strValue = strValue.Trim();
                     int temp = strValue.Length > 2 && strValue[1] == 'x' ? int.Parse(strValue.Substring(2), System.Globalization.NumberStyles.AllowHexSpecifier | System.Globalization.NumberStyles.HexNumber) : int.Parse(strValue);
                     byte b = (byte)(temp & 0xFF);
                     byte g = (byte)((temp >> 8) & 0xFF);
@@ -34,7 +32,7 @@ namespace SimpleViewer_SL.code
         {
             if (!string.IsNullOrEmpty(strValue))
             {
-                strValue.Trim();
+                strValue = strValue.Trim();
                 if(strValue.Equals("bottom", System.StringComparison.InvariantCultureIgnoreCase))
                     return NavPosition.Bottom;
                 else if(strValue.Equals("top", System.StringComparison.InvariantCultureIgnoreCase))
@@ -52,7 +50,7 @@ namespace SimpleViewer_SL.code
         {
             if (!string.IsNullOrEmpty(strValue))
             {
-                strValue.Trim();
+                strValue = strValue.Trim();
                 if (strValue.Equals("center", System.StringComparison.InvariantCultureIgnoreCase))
                     return Align.Center;
                 else if (bHorizontal && strValue.Equals("left", System.StringComparison.InvariantCultureIgnoreCase))

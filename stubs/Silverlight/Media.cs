@@ -8,7 +8,7 @@ using System.Windows.Threading;
 
 namespace System.Windows.Media
 {
-    public enum Stretch { None, Fill, Uniform, UniformToFill }
+    public enum Stretch { Fill }
 
     public record struct Color(byte A, byte R, byte G, byte B)
     {
