@@ -18,9 +18,14 @@ namespace SimpleViewer_SL.Tests
     {
         public static StringWriter Output;
 
+        static string _site;
+
+        // The site of the test before is no longer in use: it goes.
         public static string Write(string attributes, int images)
         {
-            var site = Directory.CreateTempSubdirectory("gallery").FullName;
+            if (_site != null)
+                Directory.Delete(_site, true);
+            var site = _site = Directory.CreateTempSubdirectory("gallery").FullName;
             var pictures = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "pictures")).OrderBy(f => f).ToArray();
             var xml = new StringBuilder("<simpleviewerGallery " + attributes + ">\n");
             foreach (var folder in new[] { "images", "thumbs" })
