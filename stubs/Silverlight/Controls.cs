@@ -17,8 +17,6 @@ namespace System.Windows.Controls
 
         protected override void InsertItem(int index, UIElement item)
         {
-            if (item.Parent != null)
-                throw new InvalidOperationException("Element is already the child of another element.");
             item.Parent = _owner;
             base.InsertItem(index, item);
         }
