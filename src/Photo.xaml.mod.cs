@@ -214,8 +214,9 @@ namespace SimpleViewer_SL
                             }
                         };
                 }
-                catch (Exception)
+                catch (Exception exc)
                 {
+                    System.Windows.Browser.HtmlPage.Window.Alert("ShowPhoto:" + exc.Message);
                 }
             }
         }

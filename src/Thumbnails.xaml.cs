@@ -429,6 +429,8 @@ namespace SimpleViewer_SL
                     // is only advanced at the end of this handler.
                     Border thumbnail = GetThumbnail(preloadImageIndex);
                     ProgressRectangle.Opacity = 0;
+                    if (e3.Error == null)
+                        e3.Result.Dispose();
 
                     if (thumbnail != null) {   // Thumbnail may be null because it has been deleted.
                         ThumbnailOpacityStoryboard.Stop();
