@@ -59,8 +59,8 @@ namespace SimpleViewer_SL
             this.NavLeftPath.Fill = new SolidColorBrush(_parent.Settings.FrameColor);
             this.NavRightPath.Fill = new SolidColorBrush(_parent.Settings.FrameColor);
 
-            ((DoubleAnimation)NavLeftShowStoryboard.Children[0]).Duration = ((DoubleAnimation)NavLeftHideStoryboard.Children[0]).Duration = AnimationDuration;
-            ((DoubleAnimation)NavRightShowStoryboard.Children[0]).Duration = ((DoubleAnimation)NavRightHideStoryboard.Children[0]).Duration = AnimationDuration;
+            NavLeftShowStoryboard.Children[0].Duration = NavLeftHideStoryboard.Children[0].Duration = AnimationDuration;
+            NavRightShowStoryboard.Children[0].Duration = NavRightHideStoryboard.Children[0].Duration = AnimationDuration;
 
             // Handle navigation clicks
             LayoutRoot.MouseLeftButtonDown += (sender, e) =>
@@ -156,7 +156,7 @@ namespace SimpleViewer_SL
             // here. Otherwise TransitionImage places them after the old one is removed.
             if (LayoutPhoto.Children.Count == 1)
             {
-                GeneralTransform gt = ((Image)((Border)LayoutPhoto.Children[0]).Child).TransformToVisual(this.LayoutRoot as UIElement);
+                GeneralTransform gt = ((Border)LayoutPhoto.Children[0]).Child.TransformToVisual(this.LayoutRoot);
                 Point screenTopLeft = gt.Transform(new Point(0, 0));
 
                 // Aligns the arrows with the image's left edge, offset by 1 pixel.
@@ -271,7 +271,7 @@ namespace SimpleViewer_SL
                     this.Resources.Add("transitionImageShow", newImageShow);
 
                     // Measured again now that the new picture is the only child.
-                    GeneralTransform gt = ((Image)((Border)LayoutPhoto.Children[0]).Child).TransformToVisual(this.LayoutRoot as UIElement);
+                    GeneralTransform gt = ((Border)LayoutPhoto.Children[0]).Child.TransformToVisual(this.LayoutRoot);
                     Point screenTopLeft = gt.Transform(new Point(0, 0));
 
                     NavLeft.Margin = NavRight.Margin = new Thickness(screenTopLeft.X - 1);

@@ -262,7 +262,7 @@ namespace SimpleViewer_SL
                    StartThumbnailTranslateTransform((Border)sender);
              });
 
-            ((Border)container).MouseLeftButtonUp += new MouseButtonEventHandler((object sender, MouseButtonEventArgs e) => {
+            container.MouseLeftButtonUp += new MouseButtonEventHandler((object sender, MouseButtonEventArgs e) => {
                 // A release only selects when the pointer is still inside the control's rendered
                 // area.
                 Rect canvasRect = new Rect(0, 0, LayoutRoot.RenderSize.Width, LayoutRoot.RenderSize.Height);
@@ -274,7 +274,7 @@ namespace SimpleViewer_SL
                 }
             });
 
-            ((Border)container).MouseLeave += new MouseEventHandler((object sender, MouseEventArgs e) => StopThumbnailTranslateTransform());
+            container.MouseLeave += new MouseEventHandler((object sender, MouseEventArgs e) => StopThumbnailTranslateTransform());
 
         }
 
