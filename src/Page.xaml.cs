@@ -38,15 +38,15 @@ namespace SimpleViewer_SL
             InitializeComponent();
             try
             {
-                WebClient c = new WebClient();
+                WebClient webClient = new WebClient();
                 Uri fullUri;
                 // The settings path is resolved relative to the application's source URI, so a
                 // relative path is looked up next to the hosting package.
                 Uri.TryCreate(Application.Current.Host.Source, ((App)Application.Current).Settings.XmlDataPath, out fullUri);
                 // The full URI is passed as user state so the error message can name the file that
                 // failed.
-                c.DownloadStringAsync(fullUri, fullUri.ToString());
-                c.DownloadStringCompleted += new DownloadStringCompletedEventHandler(GalleryXml_DownloadStringCompleted);
+                webClient.DownloadStringAsync(fullUri, fullUri.ToString());
+                webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(GalleryXml_DownloadStringCompleted);
             }
             catch(Exception exc)
             {

@@ -394,15 +394,15 @@ namespace SimpleViewer_SL
 
             // The timer polls every 50 ms and only starts a download when the client is idle, so
             // images load one at a time, in index order.
-            DispatcherTimer _myDispatcherTimer = new DispatcherTimer();
+            DispatcherTimer preloadImageTimer = new DispatcherTimer();
             int preloadImageIndex = 0; 
             WebClient preloadImageWebClient = new WebClient();
 
-            _myDispatcherTimer.Tick += new EventHandler((object sender2, EventArgs e2) =>  {
+            preloadImageTimer.Tick += new EventHandler((object sender, EventArgs e) =>  {
                     // With no images the timer stops on its first tick.
                     if (preloadImageIndex >= _parent.Settings.ImagesSettings.Count) {
-                        _myDispatcherTimer.Stop();
-                        _myDispatcherTimer = null;
+                        preloadImageTimer.Stop();
+                        preloadImageTimer = null;
                     }
                     else if (!preloadImageWebClient.IsBusy) {
                         int pageNum = GetThumbnailPage(preloadImageIndex);
@@ -423,14 +423,14 @@ namespace SimpleViewer_SL
 
             // Width takes the percentage as pixels, so the bar grows from 0 to 100 pixels whatever
             // the cell width.
-            preloadImageWebClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler((object sender2, DownloadProgressChangedEventArgs e2) => ProgressRectangle.Width = e2.ProgressPercentage);
-            preloadImageWebClient.OpenReadCompleted += new OpenReadCompletedEventHandler((object sender3, OpenReadCompletedEventArgs e3) => {
+            preloadImageWebClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler((object sender, DownloadProgressChangedEventArgs e) => ProgressRectangle.Width = e.ProgressPercentage);
+            preloadImageWebClient.OpenReadCompleted += new OpenReadCompletedEventHandler((object sender, OpenReadCompletedEventArgs e) => {
                     // preloadImageIndex still points at the image that just finished, because it
                     // is only advanced at the end of this handler.
                     Border thumbnail = GetThumbnail(preloadImageIndex);
                     ProgressRectangle.Opacity = 0;
-                    if (e3.Error == null)
-                        e3.Result.Dispose();
+                    if (e.Error == null)
+                        e.Result.Dispose();
 
                     if (thumbnail != null) {   // Thumbnail may be null because it has been deleted.
                         ThumbnailOpacityStoryboard.Stop();
@@ -450,8 +450,8 @@ namespace SimpleViewer_SL
                     preloadImageIndex++;
              });
 
-            _myDispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 50);
-            _myDispatcherTimer.Start();
+            preloadImageTimer.Interval = new TimeSpan(0, 0, 0, 0, 50);
+            preloadImageTimer.Start();
         }
 
     }

@@ -105,15 +105,15 @@ namespace SimpleViewer_SL.code
             {
                 // A subtree reader keeps name and caption lookups inside the current image, so a
                 // missing caption cannot pick up the next image's caption.
-                using (XmlReader reader2 = reader.ReadSubtree())
+                using (XmlReader imageReader = reader.ReadSubtree())
                 {
                     GalleryImageSettings imgSettings = new GalleryImageSettings();
-                    reader2.ReadToFollowing("name");
-                    imgSettings.Name = reader2.ReadElementContentAsString();
+                    imageReader.ReadToFollowing("name");
+                    imgSettings.Name = imageReader.ReadElementContentAsString();
                     // After the name the reader may already stand on the caption, which
                     // ReadToFollowing would step past.
-                    if (reader2.IsStartElement("caption") || reader2.ReadToFollowing("caption"))
-                        imgSettings.Caption = reader2.ReadElementContentAsString();
+                    if (imageReader.IsStartElement("caption") || imageReader.ReadToFollowing("caption"))
+                        imgSettings.Caption = imageReader.ReadElementContentAsString();
                     this.ImagesSettings.Add(imgSettings);
                 }
             }

@@ -15,10 +15,10 @@ namespace SimpleViewer_SL.code
                 try
                 {
                     strValue = strValue.Trim();
-                    int temp = strValue.Length > 2 && strValue[1] == 'x' ? int.Parse(strValue.Substring(2), System.Globalization.NumberStyles.AllowHexSpecifier | System.Globalization.NumberStyles.HexNumber) : int.Parse(strValue);
-                    byte b = (byte)(temp & 0xFF);
-                    byte g = (byte)((temp >> 8) & 0xFF);
-                    byte r = (byte)((temp >> 16) & 0xFF);
+                    int rgb = strValue.Length > 2 && strValue[1] == 'x' ? int.Parse(strValue.Substring(2), System.Globalization.NumberStyles.AllowHexSpecifier | System.Globalization.NumberStyles.HexNumber) : int.Parse(strValue);
+                    byte b = (byte)(rgb & 0xFF);
+                    byte g = (byte)((rgb >> 8) & 0xFF);
+                    byte r = (byte)((rgb >> 16) & 0xFF);
                     return Color.FromArgb(255,r,g,b);
                 }
                 catch (System.Exception) { }
